@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Authentication.BusinessObjects.Implementation
+{
+    public class ResponseCodes : Dictionary<string, string>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Authentication.BusinessObjects.Implementation
+{
+    public enum ResponseMessage
+    {
+        RecordViewSuccess = 1,
+        RecordSavedSuccess,
+        InvalidLogin,
+        RecordNotFound,
+        RecordAlreadyExists
+    }
+}

@@ -1,0 +1,9 @@
+namespace Authentication.BusinessObjects.Interface
+{
+    public interface IEmailTemplate
+    {
+        string Body { get; set; }
+        string Subject { get; set; }
+        string Format { get; set; }
+    }
+}
