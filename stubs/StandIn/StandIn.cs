@@ -1,5 +1,5 @@
 // Stand-in for the session manager API and the notification (mail) service, which can't be had here.
-// POST /session keeps a session and answers its new id; POST /notification takes the SOAP call
+// POST /session keeps a session and answers its new id, GET /session/{id} gives it back; POST /notification takes the SOAP call
 // INotificationSenderService.SendNotification and writes each mail as a file into the folder that the setting Outbox names.
 using System;
 using System.Collections.Concurrent;
@@ -31,6 +31,9 @@ namespace StandIn
                 sessions[sessionId] = session;
                 return Results.Created("/session/" + sessionId, new { Response = new { SessionId = sessionId } });
             });
+
+            app.MapGet("/session/{sessionId}", (string sessionId) =>
+                sessions.TryGetValue(sessionId, out var session) ? Results.Ok(session) : Results.NotFound());
 
             app.MapPost("/notification", async (HttpRequest request) =>
             {
