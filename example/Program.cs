@@ -47,7 +47,6 @@ namespace Example
             Console.WriteLine(JsonConvert.SerializeObject(await userService.AddUser(user)));
             Console.WriteLine(JsonConvert.SerializeObject(await userService.Authenticate(user)));
             Console.WriteLine(JsonConvert.SerializeObject(await userService.ForgetPassword(user, "http://localhost:4200", "ForgetPassword")));
-            await Task.Delay(5000); // ForgetPassword mails on another task: give it time to land
         }
     }
 }

@@ -135,7 +135,7 @@ namespace Authentication.BusinessService.Implementation
             {
                 var data = JObject.FromObject(response.Response);
                 var resetKey = data.GetValue("resetKey", StringComparison.OrdinalIgnoreCase);
-                Task.Factory.StartNew(() =>
+                await Task.Factory.StartNew(() =>
                 {
                     SendResetPasswordEmail(baseUrl, user.Login, resetKey.Value<string>(), resetType);
                 });
