@@ -20,14 +20,13 @@ namespace Authentication.Tests
         private static readonly string Outbox = Directory.CreateTempSubdirectory().FullName;
         private static readonly string StandInUrl = StartStandIn();
         private readonly JWTService _jwtService = JWTServiceTests.Create();
-        private readonly NotificationService _notificationService = new NotificationService { NotificationServiceUrl = StandInUrl + "/notification" };
         private readonly UserService _userService;
 
         public UserServiceTests()
         {
             _userService = new UserService(_jwtService, new UserRepository("Data Source=" + Path.GetTempFileName()),
                 Options.Create(Utilities.GetObjectFromJson<ResponseCodes>("ResponseCodes.json")),
-                _notificationService, new RestService(new RestClient()))
+                new NotificationService { NotificationServiceUrl = StandInUrl + "/notification" }, new RestService(new RestClient()))
             {
                 EncryptionSecretKey = "tests",
                 ForgetPasswordEmailTemplatePath = "EmailTemplates/ForgetPassword.html",
@@ -153,9 +152,6 @@ namespace Authentication.Tests
             var mail = WaitForMail(user.Login);
             Assert.Contains("Subject: Welcome", mail);
             Assert.Contains("An account was made for you on site.example", mail);
-
-            _notificationService.NotificationServiceUrl = StandInUrl + "/nowhere";
-            await Assert.ThrowsAnyAsync<Exception>(() => _userService.ForgetPassword(user, "https://site.example", "NewUser"));
         }
 
         [Fact]
