@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Claims;
-using System.Threading;
 using System.Threading.Tasks;
 using Authentication.BusinessObjects.Implementation;
 using Authentication.BusinessService.Common;
@@ -44,16 +43,9 @@ namespace Authentication.Tests
             return app.Urls.First();
         }
 
-        private static string WaitForMail(string login)
+        private static string MailTo(string login)
         {
-            for (var i = 0; i < 100; i++, Thread.Sleep(100))
-            {
-                var mail = Directory.GetFiles(Outbox).Select(File.ReadAllText).FirstOrDefault(m => m.StartsWith("To: " + login + "\n"));
-                if (mail?.Contains("</html>") == true)
-                    return mail;
-            }
-
-            return null;
+            return Directory.GetFiles(Outbox).Select(File.ReadAllText).FirstOrDefault(m => m.StartsWith("To: " + login + "\n"));
         }
 
         private async Task<User> AddUser(string password = "Secret1", string company = "C1")
@@ -130,7 +122,7 @@ namespace Authentication.Tests
             var user = await AddUser();
             Assert.Equal((int)ResponseMessage.RecordSavedSuccess, (await _userService.ForgetPassword(user, "https://site.example", "ForgetPassword")).Code);
 
-            var mail = WaitForMail(user.Login);
+            var mail = MailTo(user.Login);
             Assert.Contains("Subject: Reset your password", mail);
             Assert.Contains("password reset was asked for your account on site.example", mail);
             var resetKey = mail.Split("https://site.example/create-password?resetKey=")[1].Split('"')[0];
@@ -149,7 +141,7 @@ namespace Authentication.Tests
             var user = await AddUser();
             await _userService.ForgetPassword(user, "https://site.example", "NewUser");
 
-            var mail = WaitForMail(user.Login);
+            var mail = MailTo(user.Login);
             Assert.Contains("Subject: Welcome", mail);
             Assert.Contains("An account was made for you on site.example", mail);
         }
