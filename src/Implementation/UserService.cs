@@ -59,7 +59,7 @@ namespace Authentication.BusinessService.Implementation
 
                 var token = _authService.GenerateToken(new[]
                 {
-                    new System.Security.Claims.Claim("http://schemas.microsoft.com/ws/2008/06/identity/claims/userdata",
+                    new System.Security.Claims.Claim(System.Security.Claims.ClaimTypes.UserData,
                         encryptedPayLoad)
                 });
 
@@ -100,7 +100,7 @@ namespace Authentication.BusinessService.Implementation
 
                 var token = _authService.GenerateToken(new[]
                 {
-                    new System.Security.Claims.Claim("http://schemas.microsoft.com/ws/2008/06/identity/claims/userdata",
+                    new System.Security.Claims.Claim(System.Security.Claims.ClaimTypes.UserData,
                         encryptedPayLoad)
                 });
 
