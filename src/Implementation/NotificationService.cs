@@ -49,8 +49,8 @@ namespace Authentication.BusinessService.Implementation
             var emailSubject = emailTemplate.Subject;
             var isEmailBodyHtml = "html".Equals(emailTemplate.Format, System.StringComparison.OrdinalIgnoreCase);
 
-            var endpoint = new BasicHttpBinding();
-            using (var channelFactory = new ChannelFactory<INotificationSenderService>(endpoint,
+            var binding = new BasicHttpBinding();
+            using (var channelFactory = new ChannelFactory<INotificationSenderService>(binding,
                 new EndpointAddress(NotificationServiceUrl)))
             {
                 INotificationSenderService service = channelFactory.CreateChannel();
