@@ -52,8 +52,7 @@ namespace Authentication.BusinessService.Implementation
             };
             JwtSecurityTokenHandler tokenHandler = new JwtSecurityTokenHandler();
             SecurityToken securityToken = tokenHandler.CreateToken(tokenDescriptior);
-            string token = tokenHandler.WriteToken(securityToken);
-            return token;
+            return tokenHandler.WriteToken(securityToken);
         }
 
         public System.Collections.Generic.IEnumerable<Claim> GetTokenClaims(string token)

@@ -46,7 +46,6 @@ namespace Authentication.BusinessService.Implementation
 
         private void SendEmail(IEmailTemplate emailTemplate, string notificationAddress, string bccTo = null)
         {
-            var emailSubject = emailTemplate.Subject;
             var isEmailBodyHtml = "html".Equals(emailTemplate.Format, System.StringComparison.OrdinalIgnoreCase);
 
             var binding = new BasicHttpBinding();
@@ -55,7 +54,7 @@ namespace Authentication.BusinessService.Implementation
             {
                 INotificationSenderService service = channelFactory.CreateChannel();
 
-                service.SendNotification(NotificationServiceApiKey, notificationAddress, emailSubject, emailTemplate.Body, isEmailBodyHtml, NotificationServiceMessageType, null, null, null, bccTo, "Local");
+                service.SendNotification(NotificationServiceApiKey, notificationAddress, emailTemplate.Subject, emailTemplate.Body, isEmailBodyHtml, NotificationServiceMessageType, null, null, null, bccTo, "Local");
             }
         }
     }

@@ -35,8 +35,7 @@ namespace Authentication.BusinessService.Implementation
             _restClient.BaseUrl = new System.Uri(url);
             var request = new RestRequest(Method.POST);
             request.AddJsonBody(data);
-            var response = _restClient.Execute(request);
-            return response;
+            return _restClient.Execute(request);
         }
     }
 }
